@@ -9,14 +9,12 @@ namespace ValmeDex.ElasticSearch.NEST
     using System.Globalization;
     using System.Linq;
     using System.Text;
-    using MelraDex.Elastic.Core.Data.CompositeEntities;
-    using MelraDex.Elastic.Core.Data.Dao;
-    using MelraDex.Elastic.Core.Data.Entities;
-    using MelraDex.Elastic.Core.Data.Repositories;
-    using MelraDex.Elastic.Core.Interfaces;
-    using MelraDex.Elastic.Core.QueryBuilders.Document;
+    using VerticalPlatform.Elastic.Core.Data.CompositeEntities;
+    using VerticalPlatform.Elastic.Core.Enums;
+    using VerticalPlatform.Elastic.Core.Interfaces;
+    using VerticalPlatform.Elastic.Core.QueryBuilders.Document;
+    using VerticalPlatform.Elastic.Core.QueryBuilders.Parameter;
     using ValmeDex.ElasticSearch.NEST.Configurations;
-    using ValmeDex.ElasticSearch.NEST.Entities;
     using ValmeDex.ElasticSearch.NEST.Helpers;
     using ValmeDex.ElasticSearch.NEST.ResponseModels;
 

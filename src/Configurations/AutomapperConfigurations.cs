@@ -2,8 +2,8 @@ using System;
 using System.Linq;
 using AutoMapper;
 using Nest;
-using MelraDex.Elastic.Core.SearchModels;
-using MelraDex.Elastic.Core.QueryBuilders.Document;
+using VerticalPlatform.Elastic.Core.SearchModels;
+using VerticalPlatform.Elastic.Core.QueryBuilders.Document;
 using ValmeDex.ElasticSearch.NEST.ElasticModels;
 using ValmeDex.ElasticSearch.NEST.ResponseModels;
 

@@ -1,0 +1,11 @@
+namespace VerticalPlatform.Elastic.Core.Enums
+{
+    /// <summary>
+    /// How a search group lists its options.
+    /// </summary>
+    public enum ListType
+    {
+        List,
+        AlphabeticalIndex
+    }
+}

@@ -1,0 +1,11 @@
+namespace VerticalPlatform.Elastic.Core.Enums
+{
+    /// <summary>
+    /// Direction of an article list sort.
+    /// </summary>
+    public enum SortOrder
+    {
+        Ascending,
+        Descending
+    }
+}
