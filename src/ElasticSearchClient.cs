@@ -21,11 +21,8 @@ namespace ValmeDex.ElasticSearch.NEST
         
         private static int GetElasticSearchServerPort()
         {
-            var port = defaultESPort;
-            // If the setting is missing or not a number, TryParse sets port to 0 instead of
-            // keeping 9200.
-            int.TryParse(ConfigurationManager.AppSettings["VerticalPlatform.ElasticSearch.SearchProvider.ServerPort"], out port);
-            return port;
+            // If the setting is missing or not a number, the default port 9200 is kept.
+            return int.TryParse(ConfigurationManager.AppSettings["VerticalPlatform.ElasticSearch.SearchProvider.ServerPort"], out var port) ? port : defaultESPort;
         }
         
         public static ElasticClient GetClient(string host = null)

@@ -29,9 +29,10 @@ namespace ValmeDex.ElasticSearch.NEST
             var client = _elasticClient.Search<ArticleResponseModel>(searchRequest);
 
             // An invalid response is turned into an exception carrying the underlying error
-            // message. The response is only returned on success.
+            // message, or the server's error when the call itself succeeded. The response is only
+            // returned on success.
             if (!client.IsValid)
-                throw new ElasticRequestException(client.OriginalException.Message);
+                throw new ElasticRequestException(client.OriginalException?.Message ?? client.ServerError?.ToString());
             return client;
         }
 
@@ -41,7 +42,7 @@ namespace ValmeDex.ElasticSearch.NEST
             var client = _elasticClient.Search<ProductResponseModel>(searchRequest);
 
             if (!client.IsValid)
-                throw new ElasticRequestException(client.OriginalException.Message);
+                throw new ElasticRequestException(client.OriginalException?.Message ?? client.ServerError?.ToString());
             return client;
         }
         #region SearchDynamicRequest
@@ -51,7 +52,7 @@ namespace ValmeDex.ElasticSearch.NEST
             var client = _elasticClient.Search<object>(searchRequest);
 
             if (!client.IsValid)
-                throw new ElasticRequestException(client.OriginalException.Message);
+                throw new ElasticRequestException(client.OriginalException?.Message ?? client.ServerError?.ToString());
             return client;
         }
 
@@ -64,7 +65,7 @@ namespace ValmeDex.ElasticSearch.NEST
             var client = _elasticClient.Count(searchRequest);
 
             if (!client.IsValid)
-                throw new ElasticRequestException(client.OriginalException.Message);
+                throw new ElasticRequestException(client.OriginalException?.Message ?? client.ServerError?.ToString());
             return client;
         }
 
@@ -186,8 +187,8 @@ namespace ValmeDex.ElasticSearch.NEST
                     Buckets = new List<AggregationBucketDocument>()
                 };
 
-                // Only "productids" is null-checked. The "vendors" and "reviews" terms are read
-                // unconditionally once any aggregation exists.
+                // Each terms aggregation is read only when the request asked for it, so a search
+                // without unique vendors or reviews keeps those lists empty.
                 if (results.Aggregations.Terms("productids") != null)
                 {
                     foreach (var result in results.Aggregations.Terms("productids").Buckets)
@@ -199,12 +200,12 @@ namespace ValmeDex.ElasticSearch.NEST
                     }
                 }
 
-                foreach (var result in results.Aggregations.Terms("vendors").Buckets)
+                foreach (var result in results.Aggregations.Terms("vendors")?.Buckets ?? new List<KeyedBucket<string>>())
                 {
                     resultDocument.Aggregations.Vendors.Buckets.Add(_mapper.Map<AggregationBucketDocument>(result));
                 }
 
-                foreach (var result in results.Aggregations.Terms("reviews").Buckets)
+                foreach (var result in results.Aggregations.Terms("reviews")?.Buckets ?? new List<KeyedBucket<string>>())
                 {
                     resultDocument.Aggregations.Reviews.Buckets.Add(_mapper.Map<AggregationBucketDocument>(result));
                 }

@@ -2135,8 +2135,7 @@ namespace ValmeDex.ElasticSearch.NEST.Helpers
         private static TermsFilter GetArticleAuthorFilter<T>(List<T> authorIds)
         {
             var termsFilter = new TermsFilter();
-            // This filters the product_ids field with the author ids.
-            termsFilter.Field = "product_ids";
+            termsFilter.Field = "authors" + "." + "content_id";
             termsFilter.SearchTexts = new StringCollection();
 
             foreach (var productId in authorIds.Select(i => i.ToString()).ToArray())

@@ -23,7 +23,8 @@ namespace ValmeDex.ElasticSearch.NEST.Query
         /// </summary>
         public string ExecuteSearch(string indexes, int fromParam, int sizeParam, string queryString)
         {
-            var response = _elasticClient.LowLevel.Search<StringResponse>(indexes, PostData.Serializable(new {from = fromParam, size = sizeParam, query = queryString }));
+            // The caller's query text is sent as the query object itself, not as a JSON string.
+            var response = _elasticClient.LowLevel.Search<StringResponse>(indexes, PostData.String($"{{\"from\":{fromParam},\"size\":{sizeParam},\"query\":{queryString}}}"));
 
             return response.Body;
 
