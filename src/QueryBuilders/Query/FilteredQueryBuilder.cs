@@ -46,7 +46,9 @@ namespace ValmeDex.ElasticSearch.NEST.QueryBuilders.Query
 
             if (SearchFilters.Count > 0)
             {
-                var termsFilter = new List<QueryContainer>();
+                // The single SearchFilter stays mandatory beside the list; NEST drops it when it
+                // is null or empty.
+                var termsFilter = new List<QueryContainer> { SearchFilter };
 
                 foreach (var queryContainer in SearchFilters)
                 {
