@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Configuration;
+using System.Net.Sockets;
 using System.Threading;
 using VerticalPlatform.Elastic.Core.QueryBuilders.Document;
 using VerticalPlatform.Elastic.Core.SearchModels;
@@ -64,8 +65,20 @@ namespace ValmeDex.ElasticSearch.NEST.Tests
 
                 var port = ConfigurationManager.AppSettings["VerticalPlatform.ElasticSearch.SearchProvider.ServerPort"];
                 new Thread(() => ElasticsearchStandIn.Program.Main(new[] { port })) { IsBackground = true }.Start();
-                Thread.Sleep(300);
-                started = true;
+                for (var attempt = 0; attempt < 100 && !started; attempt++)
+                {
+                    try
+                    {
+                        using (new TcpClient("127.0.0.1", int.Parse(port)))
+                        {
+                            started = true;
+                        }
+                    }
+                    catch (SocketException)
+                    {
+                        Thread.Sleep(100);
+                    }
+                }
             }
         }
 
