@@ -29,11 +29,19 @@ namespace ValmeDex.ElasticSearch.NEST
             var client = _elasticClient.Search<ArticleResponseModel>(searchRequest);
 
             // An invalid response is turned into an exception carrying the underlying error
-            // message, or the server's error when the call itself succeeded. The response is only
-            // returned on success.
+            // message. The response is only returned on success.
             if (!client.IsValid)
-                throw new ElasticRequestException(client.OriginalException?.Message ?? client.ServerError?.ToString());
+                throw new ElasticRequestException(ErrorMessage(client));
             return client;
+        }
+
+        /// <summary>
+        /// The underlying error message of an invalid response, or the server's error when the
+        /// call itself succeeded.
+        /// </summary>
+        private static string ErrorMessage(IResponse response)
+        {
+            return response.OriginalException?.Message ?? response.ServerError?.ToString();
         }
 
         #endregion
@@ -42,7 +50,7 @@ namespace ValmeDex.ElasticSearch.NEST
             var client = _elasticClient.Search<ProductResponseModel>(searchRequest);
 
             if (!client.IsValid)
-                throw new ElasticRequestException(client.OriginalException?.Message ?? client.ServerError?.ToString());
+                throw new ElasticRequestException(ErrorMessage(client));
             return client;
         }
         #region SearchDynamicRequest
@@ -52,7 +60,7 @@ namespace ValmeDex.ElasticSearch.NEST
             var client = _elasticClient.Search<object>(searchRequest);
 
             if (!client.IsValid)
-                throw new ElasticRequestException(client.OriginalException?.Message ?? client.ServerError?.ToString());
+                throw new ElasticRequestException(ErrorMessage(client));
             return client;
         }
 
@@ -65,7 +73,7 @@ namespace ValmeDex.ElasticSearch.NEST
             var client = _elasticClient.Count(searchRequest);
 
             if (!client.IsValid)
-                throw new ElasticRequestException(client.OriginalException?.Message ?? client.ServerError?.ToString());
+                throw new ElasticRequestException(ErrorMessage(client));
             return client;
         }
 

@@ -576,15 +576,13 @@ namespace ElasticsearchStandIn
                     ["key"] = whole ? JsonValue.Create((long)DocumentView.Number(b.Key)) : b.Key.DeepClone(),
                     ["doc_count"] = b.Matches.Count
                 };
-                if (subAggregations != null)
+                var subResults = subAggregations != null ? Aggregate(subAggregations, b.Matches, typedKeys) : new JsonObject();
+                foreach (var sub in subResults)
                 {
-                    foreach (var sub in Aggregate(subAggregations, b.Matches, typedKeys))
-                    {
-                        bucket[sub.Key] = sub.Value?.DeepClone();
-                    }
+                    bucket[sub.Key] = sub.Value?.DeepClone();
                 }
 
-                return (Bucket: bucket, Sub: subAggregations != null ? Aggregate(subAggregations, b.Matches, false) : null, Key: b.Key);
+                return (Bucket: bucket, Sub: subResults, Key: b.Key);
             }).ToList();
 
             IOrderedEnumerable<(JsonObject Bucket, JsonObject Sub, JsonValue Key)> sorted = null;
@@ -597,7 +595,7 @@ namespace ElasticsearchStandIn
                 {
                     "_count" => b => (double)(int)b.Bucket["doc_count"],
                     "_key" => b => numeric ? DocumentView.Number(b.Key) : DocumentView.Text(b.Key),
-                    _ => b => (double?)b.Sub?[order.Key.Split('.')[0]]?[order.Key.Split('.')[1]] ?? double.MinValue
+                    _ => b => (double?)b.Sub.FirstOrDefault(p => p.Key == order.Key.Split('.')[0] || p.Key.EndsWith("#" + order.Key.Split('.')[0], StringComparison.Ordinal)).Value?[order.Key.Split('.')[1]] ?? double.MinValue
                 };
                 var descending = (string)order.Value == "desc";
                 sorted = sorted == null

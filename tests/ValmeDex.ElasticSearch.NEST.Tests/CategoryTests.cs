@@ -16,7 +16,7 @@ namespace ValmeDex.ElasticSearch.NEST.Tests
         {
         }
 
-        private static IEnumerable<int> Ids(CategorySearchInformation info, ElasticSearchQueries queries)
+        private IEnumerable<int> Ids(CategorySearchInformation info)
         {
             return queries.SearchFilteredCategoryProducts(info).Hits.Hits.Select(h => h.Id);
         }
@@ -124,8 +124,8 @@ namespace ValmeDex.ElasticSearch.NEST.Tests
             twoGroups.SearchOptions.Add(new SearchOption { Id = 503, SearchGroupId = 5 });
             twoGroups.SearchOptions.Add(new SearchOption { Id = 501, SearchGroupId = 6 });
 
-            Assert.Equal(new[] { 101, 102 }, Ids(sameGroup, queries).OrderBy(i => i));
-            Assert.Empty(Ids(twoGroups, queries));
+            Assert.Equal(new[] { 101, 102 }, Ids(sameGroup).OrderBy(i => i));
+            Assert.Empty(Ids(twoGroups));
         }
 
         [Fact]
@@ -140,10 +140,10 @@ namespace ValmeDex.ElasticSearch.NEST.Tests
             var discard = Info.Category();
             discard.DiscardProductIds = "101,102";
 
-            Assert.Equal(new[] { 102, 104 }, Ids(vendor, queries).OrderBy(i => i));
-            Assert.Equal(new[] { 101, 103, 104 }, Ids(country, queries).OrderBy(i => i));
-            Assert.Equal(new[] { 104 }, Ids(rank, queries));
-            Assert.Equal(new[] { 103, 104 }, Ids(discard, queries).OrderBy(i => i));
+            Assert.Equal(new[] { 102, 104 }, Ids(vendor).OrderBy(i => i));
+            Assert.Equal(new[] { 101, 103, 104 }, Ids(country).OrderBy(i => i));
+            Assert.Equal(new[] { 104 }, Ids(rank));
+            Assert.Equal(new[] { 103, 104 }, Ids(discard).OrderBy(i => i));
         }
 
         [Fact]
@@ -160,9 +160,9 @@ namespace ValmeDex.ElasticSearch.NEST.Tests
             bySpec.SortOrder = "asc";
             bySpec.SortBySearchEnabledSpec = false;
 
-            Assert.Equal(new[] { 101, 104, 102, 103 }, Ids(priceDown, queries));
-            Assert.Equal(new[] { 101, 102, 104, 103 }, Ids(byName, queries));
-            Assert.Equal(new[] { 103, 104, 101, 102 }, Ids(bySpec, queries));
+            Assert.Equal(new[] { 101, 104, 102, 103 }, Ids(priceDown));
+            Assert.Equal(new[] { 101, 102, 104, 103 }, Ids(byName));
+            Assert.Equal(new[] { 103, 104, 101, 102 }, Ids(bySpec));
         }
 
         [Fact]
@@ -175,9 +175,9 @@ namespace ValmeDex.ElasticSearch.NEST.Tests
             var searchGroup = Info.Category("brass");
             searchGroup.AspectContents.Add(new CategorySearchAspectContent { ContentType = ContentType.SearchGroupAspect, ContentId = 5 });
 
-            Assert.Equal(new[] { 101, 102 }, Ids(specification, queries).OrderBy(i => i));
-            Assert.Equal(new[] { 103 }, Ids(productField, queries));
-            Assert.Equal(new[] { 103, 104 }, Ids(searchGroup, queries).OrderBy(i => i));
+            Assert.Equal(new[] { 101, 102 }, Ids(specification).OrderBy(i => i));
+            Assert.Equal(new[] { 103 }, Ids(productField));
+            Assert.Equal(new[] { 103, 104 }, Ids(searchGroup).OrderBy(i => i));
         }
 
         [Fact]
