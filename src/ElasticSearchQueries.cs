@@ -326,9 +326,9 @@ namespace ValmeDex.ElasticSearch.NEST
             CategoryProductResultDocument resultDocument = ElasticSearchUtility.DecodeFilteredCategoryProductResults(ElasticSearchUtility.SendSearchRequestDynamic(finalQuery));
             DateTime featuredProductsSearchEnd = DateTime.UtcNow;
             resultDocument.FeaturedProductsRequestTime = (int)(featuredProductsSearchEnd - featuredProductsSearchStart).TotalMilliseconds;
-            // Only the query part is turned into text. Paging and index settings from the
+            // Only the query part is turned into JSON text. Paging and index settings from the
             // execution wrapper are not included.
-            resultDocument.FeaturedProductsQuery = finalQuery.Query.ToString();
+            resultDocument.FeaturedProductsQuery = Elasticsearch.Net.ElasticsearchSerializerExtensions.SerializeToString(_elasticClient.RequestResponseSerializer, finalQuery.Query, Elasticsearch.Net.SerializationFormatting.Indented);
 
             return resultDocument;
         }
@@ -351,7 +351,7 @@ namespace ValmeDex.ElasticSearch.NEST
             CategoryProductResultDocument resultDocument = ElasticSearchUtility.DecodeFilteredCategoryProductResults(ElasticSearchUtility.SendSearchRequestDynamic(finalQuery));
             DateTime featuredProductsSearchEnd = DateTime.UtcNow;
             resultDocument.FeaturedProductsRequestTime = (int)(featuredProductsSearchEnd - featuredProductsSearchStart).TotalMilliseconds;
-            resultDocument.FeaturedProductsQuery = finalQuery.Query.ToString();
+            resultDocument.FeaturedProductsQuery = Elasticsearch.Net.ElasticsearchSerializerExtensions.SerializeToString(_elasticClient.RequestResponseSerializer, finalQuery.Query, Elasticsearch.Net.SerializationFormatting.Indented);
 
             return resultDocument;
         }

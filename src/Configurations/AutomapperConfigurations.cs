@@ -105,16 +105,14 @@ namespace ValmeDex.ElasticSearch.NEST.Configurations
                         .ForMember(dest => dest.Synopsis, opt => opt.MapFrom(src => src.Synopsis))
                         .ForMember(dest => dest.Score, opt => opt.MapFrom(src => src.Score));
 
-                    // In this hit map Id comes from the hit's own id, not the source document, and
-                    // Score is read from the source document rather than from the hit's relevance
-                    // score. The product hit map below reads Score from the hit instead, so the
-                    // two kinds of result rank on different values.
+                    // In this hit map Id and Score come from the hit itself, not the source document,
+                    // as in the product hit map below.
                     cfg.CreateMap<IHit<ArticleResponseModel>, SiteSearchCommonResultDocument>()
                         .ForMember(dest => dest.ContentName, opt => opt.MapFrom(src => src.Source.DisplayName))
                         .ForMember(dest => dest.FixedUrl, opt => opt.MapFrom(src => src.Source.FixedUrl))
                         .ForMember(dest => dest.Id, opt => opt.MapFrom(src => src.Id))
                         .ForMember(dest => dest.Synopsis, opt => opt.MapFrom(src => src.Source.Synopsis))
-                        .ForMember(dest => dest.Score, opt => opt.MapFrom(src => src.Source.Score));
+                        .ForMember(dest => dest.Score, opt => opt.MapFrom(src => src.Score));
 
                     // Several members are renamed between the response model and the document,
                     // such as DisplayName to Name and PublishedDate to Date. Nested authors,
@@ -158,8 +156,7 @@ namespace ValmeDex.ElasticSearch.NEST.Configurations
                         .ForMember(dest => dest.PageNumber, opt => opt.MapFrom(src => src.PageNumber));
 
                     // Score comes from the hit itself here, so products are ordered by the
-                    // engine's relevance score for this query, unlike article hits, which carry a
-                    // score stored in the source document.
+                    // engine's relevance score for this query, like article hits.
                     cfg.CreateMap<IHit<ProductResponseModel>, SiteSearchCommonResultDocument>()
                         .ForMember(dest => dest.ContentName, opt => opt.MapFrom(src => src.Source.DisplayName))
                         .ForMember(dest => dest.FixedUrl, opt => opt.MapFrom(src => src.Source.FixedUrl))

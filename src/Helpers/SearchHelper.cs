@@ -1178,8 +1178,7 @@ namespace ValmeDex.ElasticSearch.NEST.Helpers
                     executionRequest.Sort = GetSortingString(sortFields);
                     break;
                 case ArticleSort.PublicationDate:
-                    // PublicationDate sorts by content_id, not by published_date.
-                    sortFields.Add(0, new KeyValuePair<string, string>("content_id", GetSortOrder(parameter.SortByOrder)));
+                    sortFields.Add(0, new KeyValuePair<string, string>("published_date", GetSortOrder(parameter.SortByOrder)));
                     executionRequest.Sort = GetSortingString(sortFields);
                     break;
                 case ArticleSort.SearchOrder:

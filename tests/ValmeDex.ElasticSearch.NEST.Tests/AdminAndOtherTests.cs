@@ -45,6 +45,7 @@ namespace ValmeDex.ElasticSearch.NEST.Tests
             var scores = queries.GetAdminSiteSearchInfo(Info.Site("pump"));
 
             Assert.Equal(new[] { 201, 202, 203 }, scores[ContentType.Article].Keys.OrderBy(k => k));
+            Assert.All(scores[ContentType.Article].Values, score => Assert.True(score > 0));
             Assert.Equal(new Dictionary<int, double> { { 101, 1.5 }, { 102, 1.5 }, { 104, 1.5 } }, scores[ContentType.Product]);
             Assert.Equal(new Dictionary<int, double> { { 7, 1.5 } }, scores[ContentType.Category]);
         }

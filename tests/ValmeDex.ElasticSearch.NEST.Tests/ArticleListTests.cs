@@ -23,7 +23,7 @@ namespace ValmeDex.ElasticSearch.NEST.Tests
         [Fact]
         public void ArticleListFiltersPagesAndSorts()
         {
-            var parameter = Info.ArticleList(((int)ArticleSort.CreatedDate).ToString());
+            var parameter = Info.ArticleList(((int)ArticleSort.PublicationDate).ToString());
             parameter.ArticleTypeIds.Add(1);
             parameter.FilterBySite = false;
             parameter.SortByOrder = SortOrder.Ascending;

@@ -65,6 +65,8 @@ namespace ValmeDex.ElasticSearch.NEST.Tests
 
             Assert.Equal(new[] { 102, 101 }, featured.Hits.Hits.Select(h => h.Id));
             Assert.Equal(new[] { 102, 101 }, sqlBased.Hits.Hits.Select(h => h.Id));
+            Assert.Contains("\"categories.content_id\"", featured.FeaturedProductsQuery);
+            Assert.Contains("\"categories.content_id\"", sqlBased.FeaturedProductsQuery);
         }
 
         [Fact]
@@ -81,8 +83,10 @@ namespace ValmeDex.ElasticSearch.NEST.Tests
         [Fact]
         public void CategoryVendorsAreCountedAndOrderedByTheirBestProduct()
         {
-            var unique = queries.SearchUniqueVendors(Info.Category());
-            var compressed = queries.SearchCompressedVendors(Info.Category(), 10);
+            var info = Info.Category();
+            info.Size = 0;
+            var unique = queries.SearchUniqueVendors(info);
+            var compressed = queries.SearchCompressedVendors(Info.Category(), 0);
             var featured = queries.SearchFeaturedCompressedVendors(Info.Featured(), 10);
 
             Assert.Equal(new[] { (11, 2L), (12, 2L) }, unique.Select(b => (b.Term, b.Count)).OrderBy(b => b.Term));

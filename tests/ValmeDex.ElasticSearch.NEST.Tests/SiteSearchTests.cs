@@ -24,6 +24,7 @@ namespace ValmeDex.ElasticSearch.NEST.Tests
             Assert.Equal(new[] { 202 }, grouped.ArticleTypes[1].Articles.Select(a => a.Id));
             Assert.Equal(new[] { 201, 202, 203 }, flat.Select(a => a.Id));
             Assert.Equal("Pump review", flat[1].ContentName);
+            Assert.All(flat, a => Assert.True(a.Score > 0));
         }
 
         [Fact]
@@ -60,9 +61,11 @@ namespace ValmeDex.ElasticSearch.NEST.Tests
         public void ForumThreadsMatchTheirOwnTextAndTheirPosts()
         {
             var threads = queries.SearchSiteWideFilteredForumThreads(Info.Site("pump")).ForumThreads;
+            var everyWord = queries.SearchSiteWideFilteredForumThreads(Info.Site("pump hums")).ForumThreads;
 
             Assert.Equal(new[] { 701, 702 }, threads.Select(t => t.Id));
             Assert.Equal("/f/702", threads[1].FixedUrl);
+            Assert.Equal(new[] { 701 }, everyWord.Select(t => t.Id));
         }
 
         [Fact]

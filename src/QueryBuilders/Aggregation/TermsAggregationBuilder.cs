@@ -54,7 +54,8 @@ namespace ValmeDex.ElasticSearch.NEST.QueryBuilders.Aggregation
         public AggregationDictionary Aggregation { get; set; }
 
         /// <summary>
-        /// Size caps the number of buckets returned; AllTerms sends a size of 0 in its place.
+        /// Size caps the number of buckets returned; when AllTerms is set or Size is 0 the size is left
+        /// unset, so the server's default bucket count applies.
         /// </summary>
         public TermsAggregation GetContainer()
         {
@@ -70,7 +71,10 @@ namespace ValmeDex.ElasticSearch.NEST.QueryBuilders.Aggregation
                 terms.Order = new List<TermsOrder> { new TermsOrder() { Key = this.SortBy, Order = SortOrder.Descending } };
             }
 
-            terms.Size = size;
+            if (size != 0)
+            {
+                terms.Size = size;
+            }
 
             if (this.Aggregation != null)
             {

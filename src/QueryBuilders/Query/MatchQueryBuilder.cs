@@ -26,8 +26,8 @@ namespace ValmeDex.ElasticSearch.NEST.QueryBuilders.Query
         public string Operator { get; set; }
 
         /// <summary>
-        /// Any Operator text other than the exact name of And gives Or; a null Operator throws here
-        /// before the query is built.
+        /// Operator text naming And in any case gives And, any other gives Or; a null Operator throws
+        /// here before the query is built.
         /// </summary>
         public QueryBase GetContainer()
         {
@@ -35,7 +35,7 @@ namespace ValmeDex.ElasticSearch.NEST.QueryBuilders.Query
             {
                 Field = Field,
                 Query = this.SearchText,
-                Operator = Operator.Equals(Nest.Operator.And.ToString()) ? Nest.Operator.And : Nest.Operator.Or
+                Operator = Operator.Equals(Nest.Operator.And.ToString(), System.StringComparison.OrdinalIgnoreCase) ? Nest.Operator.And : Nest.Operator.Or
             };
         }
     }
