@@ -328,7 +328,7 @@ namespace ValmeDex.ElasticSearch.NEST
             resultDocument.FeaturedProductsRequestTime = (int)(featuredProductsSearchEnd - featuredProductsSearchStart).TotalMilliseconds;
             // Only the query part is turned into JSON text. Paging and index settings from the
             // execution wrapper are not included.
-            resultDocument.FeaturedProductsQuery = Elasticsearch.Net.ElasticsearchSerializerExtensions.SerializeToString(_elasticClient.RequestResponseSerializer, finalQuery.Query, Elasticsearch.Net.SerializationFormatting.Indented);
+            resultDocument.FeaturedProductsQuery = SearchHelper.NestQueryToString(finalQuery.Query, in _elasticClient);
 
             return resultDocument;
         }
@@ -351,7 +351,7 @@ namespace ValmeDex.ElasticSearch.NEST
             CategoryProductResultDocument resultDocument = ElasticSearchUtility.DecodeFilteredCategoryProductResults(ElasticSearchUtility.SendSearchRequestDynamic(finalQuery));
             DateTime featuredProductsSearchEnd = DateTime.UtcNow;
             resultDocument.FeaturedProductsRequestTime = (int)(featuredProductsSearchEnd - featuredProductsSearchStart).TotalMilliseconds;
-            resultDocument.FeaturedProductsQuery = Elasticsearch.Net.ElasticsearchSerializerExtensions.SerializeToString(_elasticClient.RequestResponseSerializer, finalQuery.Query, Elasticsearch.Net.SerializationFormatting.Indented);
+            resultDocument.FeaturedProductsQuery = SearchHelper.NestQueryToString(finalQuery.Query, in _elasticClient);
 
             return resultDocument;
         }

@@ -405,12 +405,12 @@ namespace ValmeDex.ElasticSearch.NEST.Helpers
         }
 
         /// <summary>
-        /// Serializes the search request to indented JSON.
+        /// Serializes the search request, or a query part of one, to indented JSON.
         /// </summary>
-        /// <param name="nestQuery">The search request.</param>
+        /// <param name="nestQuery">The search request or query.</param>
         /// <param name="elasticSearchClient">The client whose serializer is used.</param>
         /// <returns></returns>
-        public static string NestQueryToString(this SearchRequest nestQuery, in ElasticClient elasticSearchClient)
+        public static string NestQueryToString<T>(this T nestQuery, in ElasticClient elasticSearchClient) where T : class
         {
             return Elasticsearch.Net.ElasticsearchSerializerExtensions.SerializeToString(elasticSearchClient.RequestResponseSerializer, nestQuery, Elasticsearch.Net.SerializationFormatting.Indented);
         }
