@@ -591,11 +591,12 @@ namespace ElasticsearchStandIn
                 : new List<KeyValuePair<string, JsonNode>> { new("_count", "desc"), new("_key", "asc") };
             foreach (var order in orders)
             {
+                var path = order.Key.Split('.');
                 Func<(JsonObject Bucket, JsonObject Sub, JsonValue Key), object> key = order.Key switch
                 {
                     "_count" => b => (double)(int)b.Bucket["doc_count"],
                     "_key" => b => numeric ? DocumentView.Number(b.Key) : DocumentView.Text(b.Key),
-                    _ => b => (double?)b.Sub.FirstOrDefault(p => p.Key == order.Key.Split('.')[0] || p.Key.EndsWith("#" + order.Key.Split('.')[0], StringComparison.Ordinal)).Value?[order.Key.Split('.')[1]] ?? double.MinValue
+                    _ => b => (double?)b.Sub.FirstOrDefault(p => p.Key == path[0] || p.Key.EndsWith("#" + path[0], StringComparison.Ordinal)).Value?[path[1]] ?? double.MinValue
                 };
                 var descending = (string)order.Value == "desc";
                 sorted = sorted == null
