@@ -14,6 +14,10 @@ namespace ElasticsearchStandIn
     {
         private static readonly Dictionary<string, StoredIndex> Indexes = new Dictionary<string, StoredIndex>();
 
+        private static readonly HashSet<string> BuiltInTokenizers = new HashSet<string> { "standard", "keyword", "whitespace", "letter", "lowercase", "classic", "ngram", "edge_ngram", "pattern", "uax_url_email", "path_hierarchy" };
+
+        private static readonly HashSet<string> BuiltInFilters = new HashSet<string> { "lowercase", "uppercase", "snowball", "stop", "asciifolding", "porter_stem", "kstem", "stemmer", "trim", "unique", "reverse", "shingle", "word_delimiter", "word_delimiter_graph" };
+
         public static void Main(string[] args)
         {
             var port = args.Length > 0 ? int.Parse(args[0]) : 9200;
@@ -112,11 +116,36 @@ namespace ElasticsearchStandIn
                 }
 
                 var settings = JsonBody(body) as JsonObject ?? new JsonObject();
+                CheckAnalyzers(settings["settings"]?["analysis"] as JsonObject);
                 Indexes[parts[0]] = new StoredIndex(parts[0], settings);
                 return (200, new JsonObject { ["acknowledged"] = true, ["shards_acknowledged"] = true, ["index"] = parts[0] });
             }
 
             throw new EsException(400, "illegal_argument_exception", $"no handler for [{method}] /{string.Join("/", parts)}");
+        }
+
+        /// <summary>
+        /// Refuses, as Elasticsearch does, a custom analyzer whose tokenizer or token filter is
+        /// neither built in nor declared beside it.
+        /// </summary>
+        private static void CheckAnalyzers(JsonObject analysis)
+        {
+            foreach (var analyzer in (analysis?["analyzer"] as JsonObject ?? new JsonObject()).Where(a => (string)a.Value["type"] == "custom"))
+            {
+                var tokenizer = (string)analyzer.Value["tokenizer"];
+                if (tokenizer == null || (!BuiltInTokenizers.Contains(tokenizer) && analysis["tokenizer"]?[tokenizer] == null))
+                {
+                    throw new EsException(400, "illegal_argument_exception", $"failed to find tokenizer under name [{tokenizer}]");
+                }
+
+                foreach (var filter in (analyzer.Value["filter"] as JsonArray ?? new JsonArray()).Select(f => (string)f))
+                {
+                    if (filter == null || (!BuiltInFilters.Contains(filter) && analysis["filter"]?[filter] == null))
+                    {
+                        throw new EsException(400, "illegal_argument_exception", $"Custom Analyzer [{analyzer.Key}] failed to find filter under name [{filter}]");
+                    }
+                }
+            }
         }
 
         private static JsonObject ServerInfo()
@@ -181,7 +210,16 @@ namespace ElasticsearchStandIn
                 var meta = header.Value.AsObject();
                 var indexName = (string)meta["_index"] ?? target;
                 var id = (string)meta["_id"] ?? Guid.NewGuid().ToString("N");
-                if (!Indexes.TryGetValue(indexName, out var index))
+                if (!Indexes.TryGetValue(indexName, out var index) && indexName.IndexOfAny(new[] { ' ', '"', '*', '\\', '<', '|', ',', '>', '/', '?', '#' }) >= 0)
+                {
+                    // Elasticsearch fails each item whose index it cannot create under that name.
+                    var error = new EsException(400, "invalid_index_name_exception", $"Invalid index name [{indexName}], must not contain the following characters [ , \", *, \\, <, |, ,, >, /, ?, #]", indexName);
+                    items.Add(new JsonObject { [header.Key] = new JsonObject { ["_index"] = indexName, ["_type"] = "_doc", ["_id"] = id, ["status"] = 400, ["error"] = error.ToJson()["error"].DeepClone() } });
+                    i += header.Key == "delete" ? 0 : 1;
+                    continue;
+                }
+
+                if (index == null)
                 {
                     index = Indexes[indexName] = new StoredIndex(indexName, new JsonObject());
                 }
@@ -218,7 +256,7 @@ namespace ElasticsearchStandIn
                 });
             }
 
-            return new JsonObject { ["took"] = 1, ["errors"] = false, ["items"] = items };
+            return new JsonObject { ["took"] = 1, ["errors"] = items.Any(item => item.AsObject().First().Value["error"] != null), ["items"] = items };
         }
 
         private static JsonObject MultiSearch(string target, string body, bool typedKeys)
