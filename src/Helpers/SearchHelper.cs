@@ -144,12 +144,11 @@ namespace ValmeDex.ElasticSearch.NEST.Helpers
                 var score = "_score";
                 var rankWeight = "doc['rank_weight'].value";
                 var completeness = "doc['completeness'].value";
-                // The multipliers are pasted into the script text through ToString(), which
-                // follows the current culture. A culture that writes a comma as the decimal
-                // separator would produce script text that does not parse.
-                string completenessMultiplier = info.CompletenessMultiplier.ToString();
+                // The multipliers are pasted into the script text in the invariant culture, so
+                // the decimal separator is always a point.
+                string completenessMultiplier = info.CompletenessMultiplier.ToString(CultureInfo.InvariantCulture);
                 string businessValue = "doc['business_value'].value";
-                string businessValueMultiplier = info.BusinessValueMultiplier.ToString();
+                string businessValueMultiplier = info.BusinessValueMultiplier.ToString(CultureInfo.InvariantCulture);
 
                 // Function score with BoostMode.Replace, so this script result becomes the final
                 // score and the query score is only an input. For example, with _score 2,
@@ -362,9 +361,9 @@ namespace ValmeDex.ElasticSearch.NEST.Helpers
                 var score = "_score";
                 var rankWeight = "doc['rank_weight'].value";
                 var completeness = "doc['completeness'].value";
-                string completenessMultiplier = info.CompletenessMultiplier.ToString();
+                string completenessMultiplier = info.CompletenessMultiplier.ToString(CultureInfo.InvariantCulture);
                 string businessValue = "doc['business_value'].value";
-                string businessValueMultiplier = info.BusinessValueMultiplier.ToString();
+                string businessValueMultiplier = info.BusinessValueMultiplier.ToString(CultureInfo.InvariantCulture);
 
                 functionScoreQueryBuilder.Script = $"{score} + ({score} * {rankWeight}) + (0.01 * {score} * {completeness} * {completenessMultiplier}) + (0.01 * {score} * {businessValue} * {businessValueMultiplier})";
 
@@ -1685,7 +1684,7 @@ namespace ValmeDex.ElasticSearch.NEST.Helpers
                     {
                         Script = new InlineScript("doc['" + sortParameter.Key + "'].values.size"),
                         Order = order,
-                        Type = "string"
+                        Type = "number"
                     });
                 }
                 else

@@ -67,8 +67,7 @@ namespace ValmeDex.ElasticSearch.NEST.QueryBuilders.Aggregation
 
             if (!string.IsNullOrEmpty(this.SortBy))
             {
-                // Whatever SortOrder is set to, buckets are sorted by SortBy in descending order.
-                terms.Order = new List<TermsOrder> { new TermsOrder() { Key = this.SortBy, Order = SortOrder.Descending } };
+                terms.Order = new List<TermsOrder> { new TermsOrder() { Key = this.SortBy, Order = this.SortOrder } };
             }
 
             if (size != 0)
