@@ -1,18 +1,19 @@
 using System;
+using System.Collections.Generic;
 using System.Configuration;
 using Nest;
 
 namespace ValmeDex.ElasticSearch.NEST
 {
     /// <summary>
-    /// Holds one shared ElasticClient for the process; the first GetClient call fixes its host,
-    /// port and timeout.
+    /// Holds one ElasticClient for each server the process reaches; the first GetClient call for
+    /// a server fixes its port and timeout.
     /// </summary>
     public static class ElasticSearchClient
     {
         private static readonly int defaultESPort = 9200;
 
-        private static ElasticClient client = null;
+        private static readonly Dictionary<Uri, ElasticClient> clients = new Dictionary<Uri, ElasticClient>();
         
         private static string GetElasticSearchServerAddress()
         {
@@ -27,23 +28,28 @@ namespace ValmeDex.ElasticSearch.NEST
         
         public static ElasticClient GetClient(string host = null)
         {
-            // Once a client exists, any later host argument is ignored, so every caller reaches
-            // the first host used.
-            if (client == null)
+            // Without a host argument, the host the app settings name is reached.
+            if (string.IsNullOrEmpty(host))
             {
-                if (string.IsNullOrEmpty(host))
-                {
-                    host = GetElasticSearchServerAddress();
-                }
-                
-                var port = GetElasticSearchServerPort();
-
-                var connectionSettings = new ConnectionSettings(new Uri(string.Format("http://{0}:{1}", host, port)));
-                BuildConnectionSettings(connectionSettings);
-                client = new ElasticClient(connectionSettings);
+                host = GetElasticSearchServerAddress();
             }
 
-            return client;
+            var port = GetElasticSearchServerPort();
+            var server = new Uri(string.Format("http://{0}:{1}", host, port));
+
+            // Callers on several threads share the clients, so only one is made for each server.
+            lock (clients)
+            {
+                if (!clients.TryGetValue(server, out var client))
+                {
+                    var connectionSettings = new ConnectionSettings(server);
+                    BuildConnectionSettings(connectionSettings);
+                    client = new ElasticClient(connectionSettings);
+                    clients[server] = client;
+                }
+
+                return client;
+            }
         }
         
         private static void BuildConnectionSettings(ConnectionSettings settings)

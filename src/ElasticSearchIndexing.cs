@@ -8,6 +8,7 @@ using VerticalPlatform.Elastic.Core.QueryBuilders.Document;
 using VerticalPlatform.Elastic.Core.SearchModels;
 using ValmeDex.ElasticSearch.NEST.Configurations;
 using ValmeDex.ElasticSearch.NEST.ElasticModels;
+using ValmeDex.ElasticSearch.NEST.Exceptions;
 using ValmeDex.ElasticSearch.NEST.Helpers;
 
 namespace ValmeDex.ElasticSearch.NEST
@@ -36,36 +37,43 @@ namespace ValmeDex.ElasticSearch.NEST
             Dictionary<int, int> searchGroupIdsandBoost)
         {
             var client = ElasticSearchClient.GetClient();
-            // The create response is discarded, so a failure such as an index that already exists
-            // is not reported to the caller.
-            var _ = client.Indices.Create(indexName.ToLowerInvariant(),
+            // A failure, such as an index that already exists, is thrown with the server's error.
+            var response = client.Indices.Create(indexName.ToLowerInvariant(),
                 i => i.Settings(s => s.Analysis(a => AnalyzerHelper.GetAnalyzer(tokenizer, synonymFile))).Map<ArticleModel>(m =>
                     ArticleMappingHelper.MapArticle(searchGroupIdsandBoost)));
+            if (!response.IsValid)
+                throw new ElasticRequestException(ElasticSearchUtility.ErrorMessage(response));
         }
         
         public void CreateVendorIndex(string indexName, string tokenizer, string synonymFile)
         {
             var client = ElasticSearchClient.GetClient();
-            var _ = client.Indices.Create(indexName.ToLowerInvariant(),
+            var response = client.Indices.Create(indexName.ToLowerInvariant(),
                 i => i.Settings(s => s.Analysis(a => AnalyzerHelper.GetAnalyzer(tokenizer,synonymFile))).Map<VendorModel>(m =>
                     VendorMappingHelper.MapVendor()));
+            if (!response.IsValid)
+                throw new ElasticRequestException(ElasticSearchUtility.ErrorMessage(response));
         }
 
         public void CreateForumThreadIndex(string indexName, string tokenizer,string synonymFile)
         {
             var client = ElasticSearchClient.GetClient();
-            var _ = client.Indices.Create(indexName.ToLowerInvariant(),
+            var response = client.Indices.Create(indexName.ToLowerInvariant(),
                 i => i.Settings(s => s.Analysis(a => AnalyzerHelper.GetAnalyzer(tokenizer,synonymFile))).Map<ForumThreadModel>(m =>
                     ForumThreadMappingHelper.MapForumThread()));
+            if (!response.IsValid)
+                throw new ElasticRequestException(ElasticSearchUtility.ErrorMessage(response));
         }
 
         public void CreateProductIndex(string indexName, string tokenizer,string synonymFile, 
             Dictionary<int, int> searchGroupIdsandBoost,Dictionary<int, int> specTypeIdsandBoost)
         {
             var client = ElasticSearchClient.GetClient();
-            var _ = client.Indices.Create(indexName.ToLowerInvariant(),
+            var response = client.Indices.Create(indexName.ToLowerInvariant(),
                 i => i.Settings(s => s.Analysis(a => AnalyzerHelper.GetAnalyzer(tokenizer,synonymFile))).Map<ProductModel>(m =>
                     ProductMappingHelper.MapProduct(searchGroupIdsandBoost,specTypeIdsandBoost)));
+            if (!response.IsValid)
+                throw new ElasticRequestException(ElasticSearchUtility.ErrorMessage(response));
         }
         #endregion
         #region Document Indexing 
@@ -83,12 +91,12 @@ namespace ValmeDex.ElasticSearch.NEST
             // model's id field.
             var response = client.IndexMany(mappedDocuments, index);
             var output = new BulkDeleteResponseDocument();
-            // Errors is true if any single item failed, yet every item is still added to
-            // DeletedIds below.
-            output.IsError = response.Errors;
+            // IsError is true if the request or any single item failed; only the items the server
+            // took are added to DeletedIds below.
+            output.IsError = !response.IsValid;
             output.Exception = response.OriginalException?.Message;
             output.DeletedIds = new List<int>();
-            foreach (var item in response.Items)
+            foreach (var item in response.Items.Where(i => i.IsValid))
             {
                 // Ids must parse as int; a non-numeric id throws and the whole result is lost.
                 output.DeletedIds.Add(int.Parse(item.Id));
@@ -103,10 +111,10 @@ namespace ValmeDex.ElasticSearch.NEST
             var mappedDocuments = _autoMapper.Map<List<ForumThreadModel>>(documents);
             var response = client.IndexMany(mappedDocuments, index);
             var output = new BulkDeleteResponseDocument();
-            output.IsError = response.Errors;
+            output.IsError = !response.IsValid;
             output.Exception = response.OriginalException?.Message;
             output.DeletedIds = new List<int>();
-            foreach (var item in response.Items)
+            foreach (var item in response.Items.Where(i => i.IsValid))
             {
                 output.DeletedIds.Add(int.Parse(item.Id));
             }
@@ -120,10 +128,10 @@ namespace ValmeDex.ElasticSearch.NEST
             var mappedDocuments = _autoMapper.Map<List<ProductModel>>(documents);
             var response = client.IndexMany(mappedDocuments, index);
             var output = new BulkDeleteResponseDocument();
-            output.IsError = response.Errors;
+            output.IsError = !response.IsValid;
             output.Exception = response.OriginalException?.Message;
             output.DeletedIds = new List<int>();
-            foreach (var item in response.Items)
+            foreach (var item in response.Items.Where(i => i.IsValid))
             {
                 output.DeletedIds.Add(int.Parse(item.Id));
             }
@@ -141,10 +149,10 @@ namespace ValmeDex.ElasticSearch.NEST
             var mappedDocuments = _autoMapper.Map<List<VendorModel>>(documents);
             var response = client.IndexMany(mappedDocuments, index);
             var output = new BulkDeleteResponseDocument();
-            output.IsError = response.Errors;
+            output.IsError = !response.IsValid;
             output.Exception = response.OriginalException?.Message;
             output.DeletedIds = new List<int>();
-            foreach (var item in response.Items)
+            foreach (var item in response.Items.Where(i => i.IsValid))
             {
                 output.DeletedIds.Add(int.Parse(item.Id));
             }
@@ -195,10 +203,10 @@ namespace ValmeDex.ElasticSearch.NEST
                     break;
             }
             // If indexType matches no case, response is still null and this line throws.
-            output.IsError = response.Errors;
+            output.IsError = !response.IsValid;
             output.Exception = response.OriginalException?.Message;
             output.DeletedIds = new List<int>();
-            foreach (var item in response.Items)
+            foreach (var item in response.Items.Where(i => i.IsValid))
             {
                 output.DeletedIds.Add(int.Parse(item.Id));
             }

@@ -39,7 +39,7 @@ namespace ValmeDex.ElasticSearch.NEST
         /// The underlying error message of an invalid response, or the server's error when the
         /// call itself succeeded.
         /// </summary>
-        private static string ErrorMessage(IResponse response)
+        internal static string ErrorMessage(IResponse response)
         {
             return response.OriginalException?.Message ?? response.ServerError?.ToString();
         }
@@ -436,9 +436,8 @@ namespace ValmeDex.ElasticSearch.NEST
                 };
 
                 // A thumbnail code alone marks the result as having an image, even when HasImage
-                // was false. Unlike the ?. reads above, this line dereferences Source directly, so
-                // a hit without a source fails here.
-                if (!string.IsNullOrEmpty(hit.Source.ThumbNailImageCode))
+                // was false.
+                if (!string.IsNullOrEmpty(hit.Source?.ThumbNailImageCode))
                 {
                     commonResult.HasImage = true;
                 }
@@ -531,10 +530,9 @@ namespace ValmeDex.ElasticSearch.NEST
             StringBuilder multiSearch = new StringBuilder();
             //Remove carriage return and linefeed characters from the original query
             originalQuery = originalQuery.Replace(Environment.NewLine, string.Empty);
-            // A lone "\r" survives the Environment.NewLine replace, for example in a query that
-            // uses "\r" as its only line break, so it is stripped separately. A bare "\n" is left
-            // in place.
-            originalQuery = originalQuery.Replace("\r", string.Empty);
+            // A lone "\r" or "\n" survives the Environment.NewLine replace, for example in a query
+            // that uses "\n" as its only line break on Windows, so each is stripped separately.
+            originalQuery = originalQuery.Replace("\r", string.Empty).Replace("\n", string.Empty);
 
             //Build multi search header
             multiSearch.AppendLine(metadata);

@@ -8,8 +8,9 @@ using VerticalPlatform.Elastic.Core.SearchModels;
 namespace ValmeDex.ElasticSearch.NEST.Example
 {
     /// <summary>
-    /// Creates site "demo"'s product and article indexes, indexes a few documents, then runs a
-    /// site-wide product search and a category product listing and prints what they return.
+    /// Creates site "demo"'s product and article indexes when they are missing, indexes a few
+    /// documents, then runs a site-wide product search and a category product listing and prints
+    /// what they return.
     /// </summary>
     public static class Program
     {
@@ -17,8 +18,12 @@ namespace ValmeDex.ElasticSearch.NEST.Example
         {
             var indexing = new ElasticSearchIndexing();
             var searchGroups = new Dictionary<int, int> { { 5, 2 } };
-            indexing.CreateProductIndex("demo_product", "standard", null, searchGroups, new Dictionary<int, int> { { 15, 3 } });
-            indexing.CreateArticleIndex("demo_article", "standard", null, searchGroups);
+            // Creating an index that already exists fails, so a second run indexes into the ones it made.
+            if (!indexing.IndexExists("demo_product", null))
+            {
+                indexing.CreateProductIndex("demo_product", "standard", null, searchGroups, new Dictionary<int, int> { { 15, 3 } });
+                indexing.CreateArticleIndex("demo_article", "standard", null, searchGroups);
+            }
 
             var products = new List<SearchProductModel>
             {

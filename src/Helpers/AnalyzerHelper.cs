@@ -2,6 +2,8 @@ namespace ValmeDex.ElasticSearch.NEST.Helpers
 {
     using Nest;
 
+    using System;
+
     /// <summary>
     /// Analyzer Helper Class 
     /// </summary>
@@ -14,22 +16,23 @@ namespace ValmeDex.ElasticSearch.NEST.Helpers
         public static AnalysisDescriptor GetAnalyzer(string tokenizer, string synonymFile)
         {
             var analyzers = new AnalysisDescriptor();
+            // Each Analyzers or TokenFilters call replaces what an earlier one set, so the default
+            // analyzer chosen here joins the one Analyzers call below.
+            Func<AnalyzersDescriptor, AnalyzersDescriptor> defaultAnalyzer;
 
             if (!string.IsNullOrEmpty(synonymFile))
             {
-                analyzers.Analyzers(a => a
-               .Custom("default", c => c.Tokenizer(tokenizer).Filters("lowercase", "snowball", "synonym")));
+                defaultAnalyzer = a => a
+               .Custom("default", c => c.Tokenizer(tokenizer).Filters("lowercase", "snowball", "synonym"));
             }
             else
             {
-                analyzers.Analyzers(a => a.Custom("default", c => c.Tokenizer(tokenizer).Filters("lowercase", "snowball")));
+                defaultAnalyzer = a => a.Custom("default", c => c.Tokenizer(tokenizer).Filters("lowercase", "snowball"));
 
             }
 
-            // This call replaces the default analyzer set above with a standard tokenizer without
-            // synonyms, and adds a keyword analyzer that splits on word delimiters.
-            analyzers.Analyzers(a => a
-            .Custom("default", c => c.Tokenizer("standard").Filters("lowercase", "snowball"))
+            // Beside the default analyzer, a keyword analyzer that splits on word delimiters.
+            analyzers.Analyzers(a => defaultAnalyzer(a)
             .Custom("word_delimiter_analyzer", c => c.Tokenizer("keyword").Filters("word_delimiter_filter", "lowercase", "snowball"))
         ).TokenFilters(tokenFilters => tokenFilters.
         WordDelimiter("word_delimiter_filter", WordDelimiter =>
@@ -39,8 +42,10 @@ namespace ValmeDex.ElasticSearch.NEST.Helpers
             if (!string.IsNullOrEmpty(synonymFile))
             {
                 // The synonym file is read from an analysis folder under the engine's own
-                // configuration path.
-                analyzers.TokenFilters(tokenFilters => tokenFilters.Synonym("synonym", Synonym => Synonym.SynonymsPath("analysis/" + synonymFile)).Lowercase("ignore_case", null));
+                // configuration path. Both filters join the word delimiter filter declared above.
+                var tokenFilters = ((IAnalysis)analyzers).TokenFilters;
+                tokenFilters.Add("synonym", new SynonymTokenFilter { SynonymsPath = "analysis/" + synonymFile });
+                tokenFilters.Add("ignore_case", new LowercaseTokenFilter());
             }
 
             return analyzers;

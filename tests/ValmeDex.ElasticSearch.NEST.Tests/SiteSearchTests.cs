@@ -1,4 +1,7 @@
+using System.IO;
 using System.Linq;
+using System.Text;
+using Nest;
 using ValmeDex.ElasticSearch.NEST.Exceptions;
 using Xunit;
 
@@ -78,6 +81,12 @@ namespace ValmeDex.ElasticSearch.NEST.Tests
             Assert.Equal("Review", results[0].ArticleTypeName);
             Assert.Equal(202, results[0].CommonResult.Id);
             Assert.Contains(queries.SearchSiteWideFilteredAllContent(Info.Site("alpha")).ResultList, r => r.ContentType == "1_product" && r.CommonResult.HasImage);
+
+            var withoutSource = "{\"hits\":{\"total\":{\"value\":1,\"relation\":\"eq\"},\"hits\":[{\"_index\":\"1_product\",\"_id\":\"101\",\"_score\":1.0}]}}";
+            var response = ElasticSearchClient.GetClient().RequestResponseSerializer.Deserialize<SearchResponse<object>>(new MemoryStream(Encoding.UTF8.GetBytes(withoutSource)));
+            var decoded = ElasticSearchUtility.DecodeSiteWideFilteredAllContentResults(response).ResultList.Single();
+            Assert.Equal(101, decoded.CommonResult.Id);
+            Assert.False(decoded.CommonResult.HasImage);
         }
 
         [Fact]
