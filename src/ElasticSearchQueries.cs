@@ -66,10 +66,10 @@ namespace ValmeDex.ElasticSearch.NEST
 
             // The inner call builds the bare article query and the outer call wraps it with
             // paging, filters and the target index. Only the outer result is sent.
-            ISearchResponse<ArticleResponseModel> client = ElasticSearchUtility.SendArticleSearchRequest(SearchHelper.GetFilteredArticleExecutionSearchQuery(SearchHelper.GenerateSiteWideArticleSearchQuery(info), info, addedIndex));
+            ISearchResponse<ArticleResponseModel> response = ElasticSearchUtility.SendArticleSearchRequest(SearchHelper.GetFilteredArticleExecutionSearchQuery(SearchHelper.GenerateSiteWideArticleSearchQuery(info), info, addedIndex));
             // This decoder keeps the article type grouping. The list overload below returns the
             // same hits without it.
-            return ElasticSearchUtility.DecodeSiteWideFilteredArticleResultsWithGroups(client);
+            return ElasticSearchUtility.DecodeSiteWideFilteredArticleResultsWithGroups(response);
         }
 
         /// <summary>
@@ -84,8 +84,8 @@ namespace ValmeDex.ElasticSearch.NEST
 
             // This sends the same request as the grouped method above but decodes it into a flat
             // list.
-            ISearchResponse<ArticleResponseModel> client = ElasticSearchUtility.SendArticleSearchRequest(SearchHelper.GetFilteredArticleExecutionSearchQuery(SearchHelper.GenerateSiteWideArticleSearchQuery(info), info, addedIndex));
-            return ElasticSearchUtility.DecodeSiteWideFilteredArticleResults(client);
+            ISearchResponse<ArticleResponseModel> response = ElasticSearchUtility.SendArticleSearchRequest(SearchHelper.GetFilteredArticleExecutionSearchQuery(SearchHelper.GenerateSiteWideArticleSearchQuery(info), info, addedIndex));
+            return ElasticSearchUtility.DecodeSiteWideFilteredArticleResults(response);
         }
 
         /// <summary>
@@ -100,8 +100,8 @@ namespace ValmeDex.ElasticSearch.NEST
             // and decoding the categories of the matching products.
             string addedIndex = $"{info.Index}_product".ToLowerInvariant();
 
-            ISearchResponse<ProductResponseModel> client = ElasticSearchUtility.SendProductSearchRequest(SearchHelper.GetFilteredCategoryExecutionSearchQuery(SearchHelper.GenerateSiteWideProductSearchQuery(info), info, addedIndex));
-            return ElasticSearchUtility.DecodeSiteWideFilteredCategoryResults(client);
+            ISearchResponse<ProductResponseModel> response = ElasticSearchUtility.SendProductSearchRequest(SearchHelper.GetFilteredCategoryExecutionSearchQuery(SearchHelper.GenerateSiteWideProductSearchQuery(info), info, addedIndex));
+            return ElasticSearchUtility.DecodeSiteWideFilteredCategoryResults(response);
         }
 
         /// <summary>
@@ -118,12 +118,12 @@ namespace ValmeDex.ElasticSearch.NEST
             // The request is built once so that both sends below use the same query.
             var request = SearchHelper.GetFilteredProductExecutionSearchQuery(SearchHelper.GenerateSiteWideProductSearchQuery(info), info, addedIndex);
 
-            ISearchResponse<ProductResponseModel> client = ElasticSearchUtility.SendProductSearchRequest(request);
+            ISearchResponse<ProductResponseModel> response = ElasticSearchUtility.SendProductSearchRequest(request);
 
-            var response = ElasticSearchUtility.SendSearchRequestDynamic(request);
+            ElasticSearchUtility.SendSearchRequestDynamic(request);
 
             // Only the typed response decides the result.
-            return ElasticSearchUtility.DecodeSiteWideFilteredProductResults(client);
+            return ElasticSearchUtility.DecodeSiteWideFilteredProductResults(response);
         }
 
         /// <summary>
@@ -271,9 +271,8 @@ namespace ValmeDex.ElasticSearch.NEST
                 Operations = multiSearchOperation
             };
 
-            var test = ElasticSearchUtility.SendMultiSearchRequest(request);
             // The decoder merges the per-vendor responses into one result document.
-            return ElasticSearchUtility.DecodeVendorCompressedProductsResults(test);
+            return ElasticSearchUtility.DecodeVendorCompressedProductsResults(ElasticSearchUtility.SendMultiSearchRequest(request));
         }
 
         /// <summary>
@@ -913,8 +912,8 @@ namespace ValmeDex.ElasticSearch.NEST
             string addedIndex = $"{info.Index}_article".ToLowerInvariant();
 
             // This is the article search with the wildcard query and the flat list decoding.
-            ISearchResponse<ArticleResponseModel> client = ElasticSearchUtility.SendArticleSearchRequest(SearchHelper.GetFilteredArticleExecutionSearchQuery(SearchHelper.GenerateSiteWideSearchQueryWithWildcard(info), info, addedIndex));
-            return ElasticSearchUtility.DecodeSiteWideFilteredArticleResults(client);
+            ISearchResponse<ArticleResponseModel> response = ElasticSearchUtility.SendArticleSearchRequest(SearchHelper.GetFilteredArticleExecutionSearchQuery(SearchHelper.GenerateSiteWideSearchQueryWithWildcard(info), info, addedIndex));
+            return ElasticSearchUtility.DecodeSiteWideFilteredArticleResults(response);
         }
 
         #endregion

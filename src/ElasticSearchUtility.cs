@@ -26,13 +26,13 @@ namespace ValmeDex.ElasticSearch.NEST
 
         public static ISearchResponse<ArticleResponseModel> SendArticleSearchRequest(SearchRequest searchRequest)
         {
-            var client = _elasticClient.Search<ArticleResponseModel>(searchRequest);
+            var response = _elasticClient.Search<ArticleResponseModel>(searchRequest);
 
             // An invalid response is turned into an exception carrying the underlying error
             // message. The response is only returned on success.
-            if (!client.IsValid)
-                throw new ElasticRequestException(ErrorMessage(client));
-            return client;
+            if (!response.IsValid)
+                throw new ElasticRequestException(ErrorMessage(response));
+            return response;
         }
 
         /// <summary>
@@ -47,34 +47,34 @@ namespace ValmeDex.ElasticSearch.NEST
         #endregion
         public static ISearchResponse<ProductResponseModel> SendProductSearchRequest(SearchRequest searchRequest)
         {
-            var client = _elasticClient.Search<ProductResponseModel>(searchRequest);
+            var response = _elasticClient.Search<ProductResponseModel>(searchRequest);
 
-            if (!client.IsValid)
-                throw new ElasticRequestException(ErrorMessage(client));
-            return client;
+            if (!response.IsValid)
+                throw new ElasticRequestException(ErrorMessage(response));
+            return response;
         }
         #region SearchDynamicRequest
 
         public static ISearchResponse<object> SendSearchRequestDynamic(SearchRequest searchRequest)
         {
-            var client = _elasticClient.Search<object>(searchRequest);
+            var response = _elasticClient.Search<object>(searchRequest);
 
-            if (!client.IsValid)
-                throw new ElasticRequestException(ErrorMessage(client));
-            return client;
+            if (!response.IsValid)
+                throw new ElasticRequestException(ErrorMessage(response));
+            return response;
         }
 
         #endregion
 
         #region CountRequest
 
-        public static CountResponse SendCountRequest(CountRequest searchRequest)
+        public static CountResponse SendCountRequest(CountRequest countRequest)
         {
-            var client = _elasticClient.Count(searchRequest);
+            var response = _elasticClient.Count(countRequest);
 
-            if (!client.IsValid)
-                throw new ElasticRequestException(ErrorMessage(client));
-            return client;
+            if (!response.IsValid)
+                throw new ElasticRequestException(ErrorMessage(response));
+            return response;
         }
 
         #endregion

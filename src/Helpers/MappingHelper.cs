@@ -28,7 +28,7 @@ namespace ValmeDex.ElasticSearch.NEST.Helpers
             {
                 // Field names are the key's digits formatted independently of the thread culture,
                 // so key 42 always maps a field named "42".
-                var encoded = SearchGroup.Key.ToString(CultureInfo.InvariantCulture);
+                var fieldName = SearchGroup.Key.ToString(CultureInfo.InvariantCulture);
                 var searchGroupfields =
                     new PropertiesDescriptor<Dictionary<int, string>>()
                         .Keyword(k => k.Name("keyword"))
@@ -41,7 +41,7 @@ namespace ValmeDex.ElasticSearch.NEST.Helpers
                     // The lambda ignores its argument and hands back the subfield descriptor built
                     // above, so every mapped group gets the same keyword and norms_omitted
                     // subfields.
-                    props.Text(t => t.Name(encoded).Fields(f => searchGroupfields)); //search by the number
+                    props.Text(t => t.Name(fieldName).Fields(f => searchGroupfields)); //search by the number
                 }
             }
 

@@ -2044,12 +2044,12 @@ namespace ValmeDex.ElasticSearch.NEST.Helpers
             termsFilter.Field = "content_id";
             termsFilter.SearchTexts = new StringCollection();
 
-            var vendorIds = articleIds.Split(',');
-            foreach (var vendorId in vendorIds)
+            var ids = articleIds.Split(',');
+            foreach (var articleId in ids)
             {
-                if (!string.IsNullOrEmpty(vendorId))
+                if (!string.IsNullOrEmpty(articleId))
                 {
-                    termsFilter.SearchTexts.Add(vendorId);
+                    termsFilter.SearchTexts.Add(articleId);
                 }
             }
 
@@ -2136,11 +2136,11 @@ namespace ValmeDex.ElasticSearch.NEST.Helpers
             termsFilter.Field = "authors" + "." + "content_id";
             termsFilter.SearchTexts = new StringCollection();
 
-            foreach (var productId in authorIds.Select(i => i.ToString()).ToArray())
+            foreach (var authorId in authorIds.Select(i => i.ToString()).ToArray())
             {
-                if (!string.IsNullOrEmpty(productId))
+                if (!string.IsNullOrEmpty(authorId))
                 {
-                    termsFilter.SearchTexts.Add(productId);
+                    termsFilter.SearchTexts.Add(authorId);
                 }
             }
 

@@ -27,13 +27,13 @@ namespace ValmeDex.ElasticSearch.NEST.QueryBuilders.Filter
         /// </summary>
         public override QueryContainer GetContainer()
         {
-            var termsFilter = new MatchQuery
+            var matchQuery = new MatchQuery
             {
                 Field = Field,
                 Query = SearchText
             };
 
-            return termsFilter;
+            return matchQuery;
         }
     }
 }

@@ -34,9 +34,9 @@ namespace ValmeDex.ElasticSearch.NEST.QueryBuilders.Filter
             termsFilter.Field = FilterField;
             termsFilter.Terms = this.FilterIds.Cast<object>();
 
-            var termQuery = new MatchPhraseQuery { Query = this.SearchText, Field = this.Field };
+            var matchQuery = new MatchPhraseQuery { Query = this.SearchText, Field = this.Field };
 
-            var nestedQuery = GetSearchAspectNestedQueries(termsFilter, termQuery);
+            var nestedQuery = GetSearchAspectNestedQueries(termsFilter, matchQuery);
 
             return nestedQuery;
         }

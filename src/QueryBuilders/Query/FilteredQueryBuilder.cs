@@ -48,14 +48,14 @@ namespace ValmeDex.ElasticSearch.NEST.QueryBuilders.Query
             {
                 // The single SearchFilter stays mandatory beside the list; NEST drops it when it
                 // is null or empty.
-                var termsFilter = new List<QueryContainer> { SearchFilter };
+                var filters = new List<QueryContainer> { SearchFilter };
 
                 foreach (var queryContainer in SearchFilters)
                 {
-                    termsFilter.Add(queryContainer);
+                    filters.Add(queryContainer);
                 }
 
-                boolQuery.Filter = termsFilter;
+                boolQuery.Filter = filters;
             }
             else
             {

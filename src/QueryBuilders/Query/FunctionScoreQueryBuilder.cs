@@ -35,14 +35,14 @@ namespace ValmeDex.ElasticSearch.NEST.QueryBuilders.Query
         {
             // Wraps Query so one script can rescore its hits; BoostMode decides how the script
             // result mixes with the query score.
-            var funtionScoreQuery = new FunctionScoreQuery()
+            var functionScoreQuery = new FunctionScoreQuery()
             {
                 BoostMode = this.BoostMode,
                 Query = this.Query
             };
 
             // Exactly one scoring function is sent, so the whole score change must fit in Script.
-            funtionScoreQuery.Functions =
+            functionScoreQuery.Functions =
                 new List<IScoreFunction>
                                              {
                                                  new ScriptScoreFunction()
@@ -58,7 +58,7 @@ namespace ValmeDex.ElasticSearch.NEST.QueryBuilders.Query
                                                      }
                                              };
 
-            return funtionScoreQuery;
+            return functionScoreQuery;
         }
     }
 }
