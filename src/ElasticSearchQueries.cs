@@ -34,16 +34,15 @@ namespace ValmeDex.ElasticSearch.NEST
         /// <summary>
         /// Holds the existing elastic client
         /// </summary>
-        private ElasticClient _elasticClient = new ElasticClient();
+        private ElasticClient _elasticClient;
 
         /// <summary>
         /// Constructor
         /// </summary>
         public ElasticSearchQueries()
         {
-            // The client from the field initializer is replaced here, so every request from this
-            // instance goes through the shared client setup. The admin methods also pass this
-            // client when turning requests into query text.
+            // Every request from this instance goes through the shared client setup. The admin
+            // methods also pass this client when turning requests into query text.
             _elasticClient = ElasticSearchClient.GetClient(null);
             _mapper = new Mapper(AutomapperConfigurations.InitializeAutoMapper());
         }
@@ -327,7 +326,7 @@ namespace ValmeDex.ElasticSearch.NEST
             resultDocument.FeaturedProductsRequestTime = (int)(featuredProductsSearchEnd - featuredProductsSearchStart).TotalMilliseconds;
             // Only the query part is turned into JSON text. Paging and index settings from the
             // execution wrapper are not included.
-            resultDocument.FeaturedProductsQuery = SearchHelper.NestQueryToString(finalQuery.Query, in _elasticClient);
+            resultDocument.FeaturedProductsQuery = SearchHelper.NestQueryToString(finalQuery.Query, _elasticClient);
 
             return resultDocument;
         }
@@ -350,7 +349,7 @@ namespace ValmeDex.ElasticSearch.NEST
             CategoryProductResultDocument resultDocument = ElasticSearchUtility.DecodeFilteredCategoryProductResults(ElasticSearchUtility.SendSearchRequestDynamic(finalQuery));
             DateTime featuredProductsSearchEnd = DateTime.UtcNow;
             resultDocument.FeaturedProductsRequestTime = (int)(featuredProductsSearchEnd - featuredProductsSearchStart).TotalMilliseconds;
-            resultDocument.FeaturedProductsQuery = SearchHelper.NestQueryToString(finalQuery.Query, in _elasticClient);
+            resultDocument.FeaturedProductsQuery = SearchHelper.NestQueryToString(finalQuery.Query, _elasticClient);
 
             return resultDocument;
         }
@@ -433,7 +432,7 @@ namespace ValmeDex.ElasticSearch.NEST
             var searchRequest = SearchHelper.GetCategoryFilteredExecutionSearchQuery(SearchHelper.GenerateCategorySearchQuery(basicInfo), basicInfo, addedIndex);
             // The query text is produced before the request is sent, so the admin view gets it
             // even if the send fails.
-            result.AllProductsSearchQuery = SearchHelper.NestQueryToString(searchRequest, in _elasticClient);
+            result.AllProductsSearchQuery = SearchHelper.NestQueryToString(searchRequest, _elasticClient);
 
             long start = watch.ElapsedMilliseconds;
             ISearchResponse<dynamic> response = ElasticSearchUtility.SendSearchRequestDynamic(searchRequest);
@@ -442,14 +441,12 @@ namespace ValmeDex.ElasticSearch.NEST
             // The round trip ends once the response has returned.
             long elasticEnd = watch.ElapsedMilliseconds;
 
-            long end = watch.ElapsedMilliseconds;
-
-            // Decoding time is measured from the end reading to after this call.
+            // Decoding time is measured from the round trip's end to after this call.
             result.AllProductResults = ElasticSearchUtility.DecodeFilteredCategoryProductResults(response);
             long decodingEnd = watch.ElapsedMilliseconds;
             // Took is the time the search engine reports for running the query itself.
             result.AllProductsElasticSearchTime = result.AllProductResults.Took;
-            result.AllProductsDecodingTime = decodingEnd - end;
+            result.AllProductsDecodingTime = decodingEnd - elasticEnd;
             // Retrieval time is the round trip minus the engine's own time, which leaves network
             // and client overhead. For example, 120 ms elapsed with a Took of 85 gives 35.
             result.AllProductsRetrievalTime = (elasticEnd - start) - result.AllProductsElasticSearchTime;
@@ -474,7 +471,7 @@ namespace ValmeDex.ElasticSearch.NEST
             var searchRequest = SearchHelper.GetFeaturedProductsExecutionSearchQuery(query, featuredInfo, addedIndex);
             // The featured admin method follows the same stage split as the category one, with the
             // featured query and result fields.
-            result.FeaturedProductsSearchQuery = SearchHelper.NestQueryToString(searchRequest, in _elasticClient);
+            result.FeaturedProductsSearchQuery = SearchHelper.NestQueryToString(searchRequest, _elasticClient);
 
             long start = watch.ElapsedMilliseconds;
             ISearchResponse<dynamic> response = ElasticSearchUtility.SendSearchRequestDynamic(searchRequest);
@@ -482,12 +479,10 @@ namespace ValmeDex.ElasticSearch.NEST
 
             long elasticEnd = watch.ElapsedMilliseconds;
 
-            long end = watch.ElapsedMilliseconds;
-
             result.FeaturedProductsResults = ElasticSearchUtility.DecodeFilteredCategoryProductResults(response);
             long decodingEnd = watch.ElapsedMilliseconds;
             result.FeaturedProductsElasticSearchTime = result.FeaturedProductsResults.Took;
-            result.FeaturedProductsDecodingTime = decodingEnd - end;
+            result.FeaturedProductsDecodingTime = decodingEnd - elasticEnd;
             // For example, a 95 ms round trip with a Took of 70 reports 25 ms of retrieval time.
             result.FeaturedProductsRetrievalTime = (elasticEnd - start) - result.FeaturedProductsElasticSearchTime;
             watch.Stop();
@@ -520,7 +515,7 @@ namespace ValmeDex.ElasticSearch.NEST
                 var searchRequest = SearchHelper.GetCategoryFilteredExecutionSearchQuery(SearchHelper.GenerateCategorySearchQuery(basicInfo), basicInfo, addedIndex);
                 multiSearchOperation.Add($"{vendor}_query", searchRequest);
 
-                var subSearchRequestNest = SearchHelper.NestQueryToString(searchRequest, in _elasticClient);
+                var subSearchRequestNest = SearchHelper.NestQueryToString(searchRequest, _elasticClient);
 
                 // Each sub-search is written with an empty header object, "{}", followed by its
                 // body. This matches the header-then-body pairing of the multi-search format.
@@ -541,14 +536,12 @@ namespace ValmeDex.ElasticSearch.NEST
 
             long elasticEnd = watch.ElapsedMilliseconds;
 
-            long end = watch.ElapsedMilliseconds;
-
             result.AllProductResults = ElasticSearchUtility.DecodeVendorCompressedProductsResults(multiResponse);
             long decodingEnd = watch.ElapsedMilliseconds;
             // Took comes from the merged decoded result, so it reflects whatever the decoder takes
             // from the combined responses.
             result.AllProductsElasticSearchTime = result.AllProductResults.Took;
-            result.AllProductsDecodingTime = decodingEnd - end;
+            result.AllProductsDecodingTime = decodingEnd - elasticEnd;
             result.AllProductsRetrievalTime = (elasticEnd - start) - result.AllProductsElasticSearchTime;
             watch.Stop();
             watch.Reset();
@@ -578,7 +571,7 @@ namespace ValmeDex.ElasticSearch.NEST
                 var searchRequest = SearchHelper.GetFeaturedProductsExecutionSearchQuery(SearchHelper.GenerateFeaturedProductsSearchQuery(featuredInfo), featuredInfo, addedIndex);
                 multiSearchOperation.Add($"{vendor}_query", searchRequest);
 
-                var subSearchRequestNest = SearchHelper.NestQueryToString(searchRequest, in _elasticClient);
+                var subSearchRequestNest = SearchHelper.NestQueryToString(searchRequest, _elasticClient);
 
                 multiSearchQuery.Append(ElasticSearchUtility.BuildMultiSearchQuery("{}", subSearchRequestNest));
             }
@@ -600,12 +593,10 @@ namespace ValmeDex.ElasticSearch.NEST
 
             long elasticEnd = watch.ElapsedMilliseconds;
 
-            long end = watch.ElapsedMilliseconds;
-
             result.FeaturedProductsResults = ElasticSearchUtility.DecodeVendorCompressedProductsResults(multiResponse);
             long decodingEnd = watch.ElapsedMilliseconds;
             result.FeaturedProductsElasticSearchTime = result.FeaturedProductsResults.Took;
-            result.FeaturedProductsDecodingTime = decodingEnd - end;
+            result.FeaturedProductsDecodingTime = decodingEnd - elasticEnd;
             result.FeaturedProductsRetrievalTime = (elasticEnd - start) - result.FeaturedProductsElasticSearchTime;
             watch.Stop();
             watch.Reset();

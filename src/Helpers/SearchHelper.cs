@@ -409,7 +409,7 @@ namespace ValmeDex.ElasticSearch.NEST.Helpers
         /// <param name="nestQuery">The search request or query.</param>
         /// <param name="elasticSearchClient">The client whose serializer is used.</param>
         /// <returns></returns>
-        public static string NestQueryToString<T>(this T nestQuery, in ElasticClient elasticSearchClient) where T : class
+        public static string NestQueryToString<T>(this T nestQuery, ElasticClient elasticSearchClient) where T : class
         {
             return Elasticsearch.Net.ElasticsearchSerializerExtensions.SerializeToString(elasticSearchClient.RequestResponseSerializer, nestQuery, Elasticsearch.Net.SerializationFormatting.Indented);
         }
@@ -861,7 +861,7 @@ namespace ValmeDex.ElasticSearch.NEST.Helpers
 
         public static BoolQuery GenerateCustomPropertySearchQuery(string articleIds, List<int> customPropertyIds)
         {
-            FilteredQueryBuilder filteredQueryBuilder = new FilteredQueryBuilder();;
+            FilteredQueryBuilder filteredQueryBuilder = new FilteredQueryBuilder();
 
             // Combine filters
             AndFilter combinedFilters = new AndFilter();
@@ -1808,7 +1808,7 @@ namespace ValmeDex.ElasticSearch.NEST.Helpers
             termsFilter.Field = "vendor_ids";
             termsFilter.SearchTexts = new StringCollection();
 
-            foreach (string vendorId in filteredVendorIds.Select(i => i.ToString()).ToArray())
+            foreach (string vendorId in filteredVendorIds.Select(i => i.ToString()))
             {
                 if (!string.IsNullOrEmpty(vendorId))
                 {
@@ -1953,7 +1953,7 @@ namespace ValmeDex.ElasticSearch.NEST.Helpers
             termsFilter.Field = "article_type" + "." + "article_type_id";
             termsFilter.SearchTexts = new StringCollection();
 
-            foreach (var articleType in articleTypes.Select(i => i.ToString()).ToArray())
+            foreach (var articleType in articleTypes.Select(i => i.ToString()))
             {
                 if (!string.IsNullOrEmpty(articleType))
                 {
@@ -1972,7 +1972,7 @@ namespace ValmeDex.ElasticSearch.NEST.Helpers
             // The "and" execution type requires all the given search options to be present.
             termsFilter.ExecutionType = "and";
 
-            foreach (var searchOptionId in searchOptionIds.Select(i => i.ToString()).ToArray())
+            foreach (var searchOptionId in searchOptionIds.Select(i => i.ToString()))
             {
                 if (!string.IsNullOrEmpty(searchOptionId))
                 {
@@ -1992,7 +1992,7 @@ namespace ValmeDex.ElasticSearch.NEST.Helpers
             termsFilter.SearchTexts = new StringCollection();
             termsFilter.ExecutionType = isAnd ? "and" : "or";
 
-            foreach (var customProperty in customProperties.Select(i => i.ToString()).ToArray())
+            foreach (var customProperty in customProperties.Select(i => i.ToString()))
             {
                 if (!string.IsNullOrEmpty(customProperty))
                 {
@@ -2009,7 +2009,7 @@ namespace ValmeDex.ElasticSearch.NEST.Helpers
             termsFilter.Field = "categories";
             termsFilter.SearchTexts = new StringCollection();
 
-            foreach (var category in categories.Select(i => i.ToString()).ToArray())
+            foreach (var category in categories.Select(i => i.ToString()))
             {
                 if (!string.IsNullOrEmpty(category))
                 {
@@ -2026,7 +2026,7 @@ namespace ValmeDex.ElasticSearch.NEST.Helpers
             termsFilter.Field = "content_id";
             termsFilter.SearchTexts = new StringCollection();
 
-            foreach (var articleId in articleIds.Select(i => i.ToString()).ToArray())
+            foreach (var articleId in articleIds.Select(i => i.ToString()))
             {
                 if (!string.IsNullOrEmpty(articleId))
                 {
@@ -2119,7 +2119,7 @@ namespace ValmeDex.ElasticSearch.NEST.Helpers
             termsFilter.Field = "product_ids";
             termsFilter.SearchTexts = new StringCollection();
 
-            foreach (var productId in productIds.Select(i => i.ToString()).ToArray())
+            foreach (var productId in productIds.Select(i => i.ToString()))
             {
                 if (!string.IsNullOrEmpty(productId))
                 {
@@ -2136,7 +2136,7 @@ namespace ValmeDex.ElasticSearch.NEST.Helpers
             termsFilter.Field = "authors" + "." + "content_id";
             termsFilter.SearchTexts = new StringCollection();
 
-            foreach (var authorId in authorIds.Select(i => i.ToString()).ToArray())
+            foreach (var authorId in authorIds.Select(i => i.ToString()))
             {
                 if (!string.IsNullOrEmpty(authorId))
                 {

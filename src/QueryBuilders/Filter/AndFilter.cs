@@ -29,8 +29,7 @@ namespace ValmeDex.ElasticSearch.NEST.QueryBuilders.Filter
 
             foreach (var filter in this.Filters)
             {
-                var qc = andQueryContainer;
-                andQueryContainer = qc && filter.GetContainer();
+                andQueryContainer = andQueryContainer && filter.GetContainer();
             }
 
             return andQueryContainer;

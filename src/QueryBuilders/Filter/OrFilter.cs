@@ -29,8 +29,7 @@ namespace ValmeDex.ElasticSearch.NEST.QueryBuilders.Filter
 
             foreach (var filter in this.Filters)
             {
-                var qc = orQueryContainer;
-                orQueryContainer = qc || filter.GetContainer();
+                orQueryContainer = orQueryContainer || filter.GetContainer();
             }
             return orQueryContainer;
         }
