@@ -197,7 +197,7 @@ namespace ValmeDex.ElasticSearch.NEST.Helpers
                         sortField = "usd_price";
                         break;
                     case "product":
-                        sortField = "name" + "." + "untouched";
+                        sortField = "name.untouched";
                         break;
                     case "vendor":
                         sortField = "manufacturer_name.keyword";
@@ -582,7 +582,7 @@ namespace ValmeDex.ElasticSearch.NEST.Helpers
                         sortField = "usd_price";
                         break;
                     case "product":
-                        sortField = "name" + "." + "untouched";
+                        sortField = "name.untouched";
                         break;
                     case "vendor":
                         sortField = "manufacturer_name.keyword";
@@ -1231,8 +1231,8 @@ namespace ValmeDex.ElasticSearch.NEST.Helpers
             {
                 Includes = new[]
                 {
-                    "sections" + "." + "page_number",
-                    "sections" + "." + "content_id"
+                    "sections.page_number",
+                    "sections.content_id"
                 }
             };
             executionRequest.Query = basicQuery;
@@ -1260,9 +1260,9 @@ namespace ValmeDex.ElasticSearch.NEST.Helpers
             {
                 Includes = new[]
                 {
-                    "authors" + "." + "first_name",
-                    "authors" + "." + "title",
-                    "authors" + "." + "last_name"
+                    "authors.first_name",
+                    "authors.title",
+                    "authors.last_name"
                 }
             };
 
@@ -1329,7 +1329,7 @@ namespace ValmeDex.ElasticSearch.NEST.Helpers
             functionScoreQueryBuilder.Query = filteredQueryBuilder.GetQuery();
             functionScoreQueryBuilder.BoostMode = FunctionBoostMode.Replace;
             // Score scaled by rank weight. For example, a score of 2 with rank_weight 0.5 gives 3.
-            functionScoreQueryBuilder.Script = "_score * (1 + doc['" + "rank_weight" + "'].value)";
+            functionScoreQueryBuilder.Script = "_score * (1 + doc['rank_weight'].value)";
 
             return functionScoreQueryBuilder.GetFunctionScoreQuery();
         }
@@ -1486,7 +1486,7 @@ namespace ValmeDex.ElasticSearch.NEST.Helpers
                 case ContentType.SearchGroupAspect:
                     // Each search group has its own grouped_options sub-field, keyed by the group
                     // id.
-                    agg.TermField = "grouped_options" + "." + filter.ContentId.ToString(CultureInfo.InvariantCulture);
+                    agg.TermField = "grouped_options." + filter.ContentId.ToString(CultureInfo.InvariantCulture);
                     break;
             }
 
@@ -1935,7 +1935,7 @@ namespace ValmeDex.ElasticSearch.NEST.Helpers
         private static TermsFilter GetArticleTypeFilter(ArticleTypeCollection articleTypes)
         {
             var termsFilter = new TermsFilter();
-            termsFilter.Field = "article_type" + "." + "article_type_id";
+            termsFilter.Field = "article_type.article_type_id";
 
             var articleTypeIds = new StringCollection();
             foreach (var articleType in articleTypes)
@@ -1950,7 +1950,7 @@ namespace ValmeDex.ElasticSearch.NEST.Helpers
         private static TermsFilter GetArticleTypeFilter<T>(List<T> articleTypes)
         {
             var termsFilter = new TermsFilter();
-            termsFilter.Field = "article_type" + "." + "article_type_id";
+            termsFilter.Field = "article_type.article_type_id";
             termsFilter.SearchTexts = new StringCollection();
 
             foreach (var articleType in articleTypes.Select(i => i.ToString()))
@@ -1988,7 +1988,7 @@ namespace ValmeDex.ElasticSearch.NEST.Helpers
             var termsFilter = new TermsFilter();
             // isId picks the property id field, otherwise the property type field. isAnd makes the
             // terms filter require all values.
-            termsFilter.Field = "custom_properties" + '.' + (isId ? "content_id" : "custom_property_type");
+            termsFilter.Field = "custom_properties." + (isId ? "content_id" : "custom_property_type");
             termsFilter.SearchTexts = new StringCollection();
             termsFilter.ExecutionType = isAnd ? "and" : "or";
 
@@ -2068,7 +2068,7 @@ namespace ValmeDex.ElasticSearch.NEST.Helpers
         {
             return new TermFilter
             {
-                Field = "sections" + "." + "content_id",
+                Field = "sections.content_id",
                 SearchText = articleSectionId.ToString()
             };
         }       
@@ -2133,7 +2133,7 @@ namespace ValmeDex.ElasticSearch.NEST.Helpers
         private static TermsFilter GetArticleAuthorFilter<T>(List<T> authorIds)
         {
             var termsFilter = new TermsFilter();
-            termsFilter.Field = "authors" + "." + "content_id";
+            termsFilter.Field = "authors.content_id";
             termsFilter.SearchTexts = new StringCollection();
 
             foreach (var authorId in authorIds.Select(i => i.ToString()))
@@ -2222,7 +2222,7 @@ namespace ValmeDex.ElasticSearch.NEST.Helpers
                         case ContentType.SearchGroupAspect:
                             if (contents[index].Boost > 0)
                             {
-                                fieldPath = $"{"boosted_search_groups" + '.' + contents[index].ContentId}";
+                                fieldPath = $"boosted_search_groups.{contents[index].ContentId}";
                             }
                             else
                             {
