@@ -15,7 +15,7 @@ namespace ValmeDex.ElasticSearch.NEST.Helpers
         /// </summary>
         public static AnalysisDescriptor GetAnalyzer(string tokenizer, string synonymFile)
         {
-            var analyzers = new AnalysisDescriptor();
+            var analysis = new AnalysisDescriptor();
             // Each Analyzers or TokenFilters call replaces what an earlier one set, so the default
             // analyzer chosen here joins the one Analyzers call below.
             Func<AnalyzersDescriptor, AnalyzersDescriptor> defaultAnalyzer;
@@ -32,23 +32,23 @@ namespace ValmeDex.ElasticSearch.NEST.Helpers
             }
 
             // Beside the default analyzer, a keyword analyzer that splits on word delimiters.
-            analyzers.Analyzers(a => defaultAnalyzer(a)
+            analysis.Analyzers(a => defaultAnalyzer(a)
             .Custom("word_delimiter_analyzer", c => c.Tokenizer("keyword").Filters("word_delimiter_filter", "lowercase", "snowball"))
         ).TokenFilters(tokenFilters => tokenFilters.
-        WordDelimiter("word_delimiter_filter", WordDelimiter =>
-        WordDelimiter.
+        WordDelimiter("word_delimiter_filter", wordDelimiter =>
+        wordDelimiter.
         CatenateAll(true).PreserveOriginal(true)));
 
             if (!string.IsNullOrEmpty(synonymFile))
             {
                 // The synonym file is read from an analysis folder under the engine's own
                 // configuration path. Both filters join the word delimiter filter declared above.
-                var tokenFilters = ((IAnalysis)analyzers).TokenFilters;
+                var tokenFilters = ((IAnalysis)analysis).TokenFilters;
                 tokenFilters.Add("synonym", new SynonymTokenFilter { SynonymsPath = "analysis/" + synonymFile });
                 tokenFilters.Add("ignore_case", new LowercaseTokenFilter());
             }
 
-            return analyzers;
+            return analysis;
         }
     }
 }
