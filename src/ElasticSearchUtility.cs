@@ -316,7 +316,7 @@ namespace ValmeDex.ElasticSearch.NEST
                 optionAggregationResult.Aggregations = new Dictionary<string, ProgressiveFilterHitDocument>();
                 var terms = new List<AggregationBucketDocument>();
 
-                foreach (var bucket in ((SearchResponse<object>)searchResult).Aggregations.Terms(filter.FacetName).Buckets)
+                foreach (var bucket in searchResult.Aggregations.Terms(filter.FacetName).Buckets)
                 {
                     terms.Add(_mapper.Map<AggregationBucketDocument>(bucket));
                 }
